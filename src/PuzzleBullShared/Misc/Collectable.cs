@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct Collectable
+{
+    public Vector2 Pos;
+}

@@ -1,0 +1,119 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+public class Level
+{
+		public int Size;
+		public Environment[] Enviroments;
+		public Collectable[] Collectables;
+
+		private int GenerateID (string sWord, List<string> sNameList)
+		{
+				if (sWord.ToLower () == "start") {
+						return 1;
+				}
+
+				int iCount = 2;
+				foreach (string word in sNameList) {
+						if (word == sWord) {
+								return iCount;				
+						}
+						++iCount;
+				}
+				sNameList.Add (sWord);
+				return iCount;
+		}
+
+	public static string[] NameColTypes =new[]{"Normal","Red","Blue","Kill","Bonus","End","TeleportIn","TeleportOut","Revert","RevertOnce","RevertAndBouce","RevertAndBouceOnce"};
+		public Level (TextAsset _Level)
+		{
+			if(_Level == null) return; 
+				List<string> aNameList = new List<string> ();
+				using (StringReader pReader = new StringReader (_Level.text)) {
+				int iOffTrain = 0;
+				int iOffCollect = 0;
+
+				int iOffBonus = 100000;
+				int iOffRed = 200000;
+				int iOffBlue = 300000;
+				int iOffRevert = 400000;
+				int iOffRevertOnece = 500000;
+				int iOffTeleportIn = 600000;
+
+				string sLine = pReader.ReadLine ();
+				while (sLine != null) {
+						string[] aParts = sLine.Split (' ');
+						aParts [0] = aParts [0].ToUpper ();
+						if (aParts [0] == "LEVELSIZE") {
+								Size = Mathf.RoundToInt (float.Parse (aParts [1].Replace (',', '.')) / Mathf.PI * 180);
+						} else if (aParts [0] == "COUNT") {
+								aParts [1] = aParts [1].ToUpper ();
+								if (aParts [1] == "ENVCOL") {
+										Enviroments = new Environment[int.Parse (aParts [2]) + 1];
+										Enviroments[0] = new Environment();
+										Enviroments[0].Start = new Vector2(0,0);
+										Enviroments[0].End =  new Vector2(Size,11);
+										Enviroments[0].Type = EnvTypes.Normal;
+										iOffTrain = 1;
+								} else if (aParts [1] == "COLLECTABLE") {
+										Collectables = new Collectable[int.Parse (aParts [2])];
+								}
+						} else if (aParts [0] == "ENVCOL") {
+								Enviroments [iOffTrain] = new Environment ();
+								Enviroments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.')), float.Parse (aParts [2].Replace (',', '.')));
+								Enviroments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.')), float.Parse (aParts [4].Replace (',', '.')));
+				
+								Enviroments [iOffTrain].Start.x *= 57.2957795f;
+								Enviroments [iOffTrain].End.x *= 57.2957795f;
+								for (int i=0; i<NameColTypes.Length; ++i) {
+										if (aParts [5] == NameColTypes [i]) {
+												Enviroments [iOffTrain].Type = (EnvTypes)i;
+												break;
+										}
+								}
+
+				
+								switch (Enviroments [iOffTrain].Type) {
+								case EnvTypes.Blue:
+									Enviroments [iOffTrain].ID = iOffBlue++;
+										break;
+								case EnvTypes.Red:
+									Enviroments [iOffTrain].ID = iOffRed++;
+										break;
+								case EnvTypes.Bonus:
+									Enviroments [iOffTrain].ID = iOffBonus++;
+										break;
+								case EnvTypes.Revert:
+									Enviroments [iOffTrain].ID = iOffRevert++;
+										break;
+								case EnvTypes.RevertAndBouce:
+									Enviroments [iOffTrain].ID = iOffRevertOnece++;
+										break;
+								case EnvTypes.RevertAndBouceOnce:
+									Enviroments [iOffTrain].ID = iOffRevertOnece++;
+										break;
+								case EnvTypes.RevertOnce:
+									Enviroments [iOffTrain].ID = iOffRevert++;
+										break;
+								case EnvTypes.TeleportOut:
+										Enviroments [iOffTrain].ID = GenerateID (aParts [6], aNameList);
+										Enviroments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.')), float.Parse (aParts [8].Replace (',', '.')));
+										Enviroments [iOffTrain].OutOffset.x *= 57.2957795f;
+										Enviroments [iOffTrain].OutOffset = (Enviroments [iOffTrain].End - Enviroments [iOffTrain].Start) * 0.5f + Enviroments [iOffTrain].Start + Enviroments [iOffTrain].OutOffset;
+										break;
+								case EnvTypes.TeleportIn:
+									Enviroments [iOffTrain].ID = iOffTeleportIn++;
+									Enviroments [iOffTrain].IDDestination = GenerateID (aParts [6], aNameList);
+										break;
+								}
+
+								++iOffTrain;
+						} else if (aParts [0] == "COLLECTABLE") {
+								Collectables [iOffCollect].Pos = new Vector2 (float.Parse (aParts [1].Replace (',', '.')), float.Parse (aParts [2].Replace (',', '.')));
+								++iOffCollect;
+						}
+						sLine = pReader.ReadLine ();
+				}
+				}
+		}
+}
