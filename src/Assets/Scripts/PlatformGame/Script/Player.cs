@@ -404,8 +404,8 @@ public class Player : StateMachineBehaviour
 		case 15: HitEndLevel();break;
 		case 14: HitEnvColBonus();break;
 		case 18: HitRevert(false, false);break;
-		case 20: HitRevert(false, true);break;
-		case 19: HitRevert(true, false);break;
+		case 20: HitRevert(true, false);break;
+		case 19: HitRevert(false, true);break;
 		case 21: HitRevert(true, true);break;
 		}	
 	}

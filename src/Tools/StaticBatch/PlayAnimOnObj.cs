@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PlayAnimOnObj
+{
+    public GameObject Obj;
+
+    public string Anim;
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+public class LevelTests : GameTest
+{
+	[Fact]
+	public void ReadsSizeEnvironmentsIdsAndCollectables()
+	{
+		Level l = new Level(MakeLevel(180, Env(20, 11, 25, 30, "Red"), Env(30, 11, 35, 30, "Red"), Env(40, 11, 45, 30, "TeleportIn", "gate"),
+			Env(60, 47, 65, 48, "TeleportOut", "gate 0 -20"), Env(70, 11, 75, 30, "TeleportIn", "start"), Col(50, 28)));
+
+		Assert.Equal(180, l.Size);
+		Assert.Equal(8, l.Enviroments.Length);
+		Assert.Equal(EnvTypes.Normal, l.Enviroments[0].Type);
+		Assert.Equal(new Vector2(180, 11), l.Enviroments[0].End);
+		Environment start = l.Enviroments[2];
+		Assert.Equal(EnvTypes.TeleportOut, start.Type);
+		Assert.Equal(1, start.ID);
+		Assert.Equal(new Vector2(10, 20), start.OutOffset);
+		Assert.Equal(200000, l.Enviroments[3].ID);
+		Assert.Equal(200001, l.Enviroments[4].ID);
+		Assert.Equal(new Vector2(20, 11), l.Enviroments[3].Start);
+		Assert.Equal(EnvTypes.TeleportIn, l.Enviroments[5].Type);
+		Assert.Equal(600000, l.Enviroments[5].ID);
+		Assert.Equal(2, l.Enviroments[5].IDDestination);
+		Assert.Equal(2, l.Enviroments[6].ID);
+		Assert.Equal(1, l.Enviroments[7].IDDestination);
+		Assert.Single(l.Collectables);
+		Assert.Equal(50 * Mathf.Deg2Rad, l.Collectables[0].Pos.x, 4);
+	}
+
+	[Fact]
+	public void MissingFileGivesAnEmptyLevel()
+	{
+		Level l = new Level(null);
+
+		Assert.Equal(0, l.Size);
+		Assert.Null(l.Enviroments);
+		Assert.Null(l.Collectables);
+	}
+}
