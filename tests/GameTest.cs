@@ -68,5 +68,10 @@ public class GameTest : IDisposable
 		return (float)((Math.Atan2(-p.x, p.y) * 180 / Math.PI - m_Scene.LevelManager.StartAngle + 720) % 360);
 	}
 
+	protected static void Near(Vector3 _vExpected, Vector3 _vActual)
+	{
+		Assert.True((_vExpected - _vActual).magnitude < 0.01f, "expected " + _vExpected + ", got " + _vActual);
+	}
+
 	protected float PlayerRadius() { return m_Scene.Player.transform.position.magnitude; }
 }

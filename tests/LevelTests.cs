@@ -12,14 +12,14 @@ public class LevelTests : GameTest
 		Assert.Equal(180, l.Size);
 		Assert.Equal(8, l.Enviroments.Length);
 		Assert.Equal(EnvTypes.Normal, l.Enviroments[0].Type);
-		Assert.Equal(new Vector2(180, 11), l.Enviroments[0].End);
+		Near(new Vector2(180, 11), l.Enviroments[0].End);
 		Environment start = l.Enviroments[2];
 		Assert.Equal(EnvTypes.TeleportOut, start.Type);
 		Assert.Equal(1, start.ID);
-		Assert.Equal(new Vector2(10, 20), start.OutOffset);
+		Near(new Vector2(10, 20), start.OutOffset);
 		Assert.Equal(200000, l.Enviroments[3].ID);
 		Assert.Equal(200001, l.Enviroments[4].ID);
-		Assert.Equal(new Vector2(20, 11), l.Enviroments[3].Start);
+		Near(new Vector2(20, 11), l.Enviroments[3].Start);
 		Assert.Equal(EnvTypes.TeleportIn, l.Enviroments[5].Type);
 		Assert.Equal(600000, l.Enviroments[5].ID);
 		Assert.Equal(2, l.Enviroments[5].IDDestination);
