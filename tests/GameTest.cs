@@ -42,6 +42,15 @@ public class GameTest : IDisposable
 
 	protected static void Frames(int _iCount) { Program.Frames(_iCount); }
 
+	// Runs frames until _Done, at most _iMax of them, and says how many it ran.
+	protected static int FramesUntil(Func<bool> _Done, int _iMax)
+	{
+		int i = 0;
+		for (; i < _iMax && !_Done(); i++) Frames(1);
+		Assert.True(_Done());
+		return i;
+	}
+
 	protected static void Key(KeyCode _Key) { Host.PressKey(_Key); Frames(1); }
 
 	protected static void Click(string _Path) { GameObject.Find(_Path).GetComponent<UIButton>().Click(); }
@@ -49,7 +58,7 @@ public class GameTest : IDisposable
 	// From the splash: Return opens the level selector, Return again plays the first level not passed.
 	protected void StartLevel()
 	{
-		Frames(90);
+		Frames(120);
 		Key(KeyCode.Return);
 		Frames(40);
 		Key(KeyCode.Return);
