@@ -25,7 +25,7 @@ public class PlayTests : GameTest
 		float fBest = 5000 + m_Scene.Player.GetScore();
 		Assert.Equal(fBest.ToString("#,0"), Text(End + "End_TotalText"));
 		Assert.Equal(fBest.ToString("#,0"), Text(End + "End_HighScoreText"));
-		Assert.Equal(m_Scene.Game.m_EndScreenMenu.transform.localPosition.z, 10);
+		Assert.Equal(10, m_Scene.Game.m_EndScreenMenu.transform.localPosition.z);
 		Assert.Equal(fBest, PlayerPrefs.GetFloat("Level 0 BestScore"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Level 0 Current"));
 
