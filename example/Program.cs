@@ -79,12 +79,18 @@ public static class Program
 		return true;
 	}
 
+	// A menu page on screen: where the menu puts the page it shows (z = 10).
+	public static bool PageShown(GameObject _Page)
+	{
+		return _Page.transform.localPosition.z == 10 && OnScreen(_Page);
+	}
+
 	public static void Print(Scene s)
 	{
 		LevelManager l = s.LevelManager;
 		Console.WriteLine("game: " + StateName(s.Game.GetCurrentState()) + "  player: " + StateName(s.Player.GetCurrentState()));
 		foreach (GameObject pPage in new[] { s.Game.m_MainMenu, s.Game.m_OptionMenu, s.Game.m_PanelChapter1, s.Game.m_PanelChapter2, s.Game.m_EndScreenMenu })
-			if (OnScreen(pPage) && pPage.transform.localPosition.z == 10) Console.WriteLine("page: " + pPage.name);
+			if (PageShown(pPage)) Console.WriteLine("page: " + pPage.name);
 		if (s.Game.m_PauseMenu.active) Console.WriteLine("page: " + s.Game.m_PauseMenu.name);
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "level: {0}  position: {1:F1}  player: {2:F2} from the centre, {3}",
 			l.InStartMenu ? "menu" : (l.CurrentLevel + 1).ToString(), l.Position, s.Player.transform.position.magnitude, s.Player.m_IsRed ? "red" : "blue"));

@@ -5,12 +5,10 @@ public class MenuTests : GameTest
 {
 	const string Option = Scene.Panels + "UI_PanelOption/Background/";
 
-	static bool Shown(GameObject _Page) { return _Page.transform.localPosition.z == 10 && Program.OnScreen(_Page); }
-
 	// A part of a level's button on the level selector's page on screen.
 	GameObject LevelButton(int _iButton, string _Part)
 	{
-		GameObject pPage = Shown(m_Scene.Game.m_PanelChapter1) ? m_Scene.Game.m_PanelChapter1 : m_Scene.Game.m_PanelChapter2;
+		GameObject pPage = Program.PageShown(m_Scene.Game.m_PanelChapter1) ? m_Scene.Game.m_PanelChapter1 : m_Scene.Game.m_PanelChapter2;
 		return pPage.transform.FindChild("Background/Btn_Levels/Btn_Level_" + _iButton + "/" + _Part).gameObject;
 	}
 
@@ -42,7 +40,7 @@ public class MenuTests : GameTest
 		Assert.False(pFade.active);
 		Assert.Equal("UpdateMenu", GameState());
 		Assert.Equal("EnterMenu", PlayerState());
-		Assert.True(Shown(m_Scene.Game.m_MainMenu));
+		Assert.True(Program.PageShown(m_Scene.Game.m_MainMenu));
 		Assert.True(m_Scene.LevelManager.InStartMenu);
 		Assert.NotNull(GameObject.Find("LevelData Menu"));
 	}
@@ -54,13 +52,13 @@ public class MenuTests : GameTest
 		Frames(120);
 		Click(Scene.Panels + "UI_PanelMain/Background/Btn_Play");
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_PanelChapter1));
+		Assert.True(Program.PageShown(m_Scene.Game.m_PanelChapter1));
 		Assert.Equal("Total score", m_Scene.Game.m_GlobalTextScore.GetComponent<SpriteText>().Text);
 
 		Click("HUDCamera/MainMenu/Btn_Next");
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_PanelChapter2));
-		Assert.False(Shown(m_Scene.Game.m_PanelChapter1));
+		Assert.True(Program.PageShown(m_Scene.Game.m_PanelChapter2));
+		Assert.False(Program.PageShown(m_Scene.Game.m_PanelChapter1));
 		Assert.Equal(1, m_Scene.Game.m_PageIndex);
 		Assert.Equal("3", LevelButton(0, "Btn_Disabled/Sprite_text").GetComponent<SpriteText>().Text);
 		Assert.False(LevelButton(1, "Btn_Disabled").active);
@@ -70,7 +68,7 @@ public class MenuTests : GameTest
 		Assert.Equal(1, m_Scene.Game.m_PageIndex);
 		Click("HUDCamera/MainMenu/Btn_Back");
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_PanelChapter1));
+		Assert.True(Program.PageShown(m_Scene.Game.m_PanelChapter1));
 		Assert.Equal(0, m_Scene.Game.m_PageIndex);
 	}
 
@@ -81,14 +79,14 @@ public class MenuTests : GameTest
 		Frames(120);
 		Click(Scene.Panels + "UI_PanelMain/Background/Btn_Options");
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_OptionMenu));
+		Assert.True(Program.PageShown(m_Scene.Game.m_OptionMenu));
 
 		Key(KeyCode.Escape);
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_MainMenu));
+		Assert.True(Program.PageShown(m_Scene.Game.m_MainMenu));
 		Key(KeyCode.Return);
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_PanelChapter1));
+		Assert.True(Program.PageShown(m_Scene.Game.m_PanelChapter1));
 		Key(KeyCode.Return);
 		Frames(10);
 		Assert.Equal("UpdateInGame", GameState());
@@ -97,7 +95,7 @@ public class MenuTests : GameTest
 		Key(KeyCode.Escape);
 		Key(KeyCode.Escape);
 		Frames(40);
-		Assert.True(Shown(m_Scene.Game.m_MainMenu));
+		Assert.True(Program.PageShown(m_Scene.Game.m_MainMenu));
 		Assert.False(Host.HasQuit);
 		Key(KeyCode.Escape);
 		Assert.True(Host.HasQuit);
