@@ -21,8 +21,7 @@ namespace UnityEngine
 			{
 				MeshCollider pCollider = pObj.GetComponent<MeshCollider>();
 				if (!pObj.active || (_iLayerMask & (1 << pObj.layer)) == 0 || pCollider == null || pCollider.sharedMesh == null) continue;
-				Vector3[] v = pCollider.sharedMesh.vertices.Clone() as Vector3[];
-				for (int i = 0; i < v.Length; i++) v[i] = pObj.transform.TransformPoint(v[i]);
+				Vector3[] v = System.Array.ConvertAll(pCollider.sharedMesh.vertices, pObj.transform.TransformPoint);
 				int[] aTris = pCollider.sharedMesh.triangles;
 				bool bOverlap = false;
 				for (int i = 0; i + 2 < aTris.Length && !bOverlap; i += 3)
