@@ -166,6 +166,23 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void EveryLevelPassedOpensAndReturnStartsTheLastLevel()
+	{
+		Save(10000, 2500, 4000);
+		Load();
+		Frames(120);
+		Key(KeyCode.Return);
+		Frames(40);
+		Assert.Equal(1, m_Scene.Game.m_PageIndex);
+		Assert.True(LevelButton(0, "Btn_Activated").active);
+
+		Key(KeyCode.Return);
+		Frames(10);
+		Assert.Equal(2, m_Scene.LevelManager.CurrentLevel);
+		Assert.Equal("UpdateRun", PlayerState());
+	}
+
+	[Fact]
 	public void NothingSavedLocksAllButTheFirstLevel()
 	{
 		Load();

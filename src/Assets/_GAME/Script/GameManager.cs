@@ -922,7 +922,7 @@ public class GameManager : StateMachineBehaviour
 			if (PlayerPrefs.GetFloat(lLevelNameString + " BestScore") == float.MinValue)
 				return i;
 		}
-		return lLevelCount;
+		return lLevelCount - 1;
 	}
 
 	GameObject GetFreeLevelPage()
