@@ -27,6 +27,7 @@ public class MathUtilTests : GameTest
 		Assert.Equal(0.5f, MathUtil.ProportinalInterpoaltion(0, 1, 0.1f, 1, 5), 5);
 		Near(new Vector2(0.7071f, 0.7071f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 0.5f, false));
 		Near(new Vector2(-0.7071f, -0.7071f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 0.5f, true));
+		Near(new Vector2(0.3827f, 0.9239f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, -1), 0.25f, true));
 		Near(new Vector2(1, 0), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 0, false));
 		Near(new Vector2(0, 1), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 1.5f, false));
 	}

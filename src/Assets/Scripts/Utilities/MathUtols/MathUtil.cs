@@ -220,7 +220,7 @@ public class MathUtil
 
 		if (_bLongPath)
 		{
-			fAngle -= Mathf.PI * 2;
+			fAngle -= Mathf.Sign(fAngle) * Mathf.PI * 2;
 		}
 		fAngle *= _fRatio;
 		float fCos = Mathf.Cos(fAngle);
