@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,26 @@ public class LevelTests : GameTest
 		Assert.Equal(1, l.Enviroments[7].IDDestination);
 		Assert.Single(l.Collectables);
 		Assert.Equal(50 * Mathf.Deg2Rad, l.Collectables[0].Pos.x, 4);
+	}
+
+	// Turkish: a comma before decimals, a dot between thousands, and a dotted upper-case i.
+	[Fact]
+	public void ReadsTheSameUnderATurkishLocale()
+	{
+		CultureInfo pCulture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+		try
+		{
+			Level l = new Level(new TextAsset(MakeLevel(180, Col(50, 28)).text.Replace("LEVELSIZE", "LevelSize")));
+
+			Assert.Equal(180, l.Size);
+			Near(new Vector2(180, 32), l.Enviroments[1].End);
+			Assert.Equal(50 * Mathf.Deg2Rad, l.Collectables[0].Pos.x, 4);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = pCulture;
+		}
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 public class Level
 {
 		public int Size;
@@ -43,9 +44,9 @@ public class Level
 				string sLine = pReader.ReadLine ();
 				while (sLine != null) {
 						string[] aParts = sLine.Split (' ');
-						aParts [0] = aParts [0].ToUpper ();
+						aParts [0] = aParts [0].ToUpperInvariant ();
 						if (aParts [0] == "LEVELSIZE") {
-								Size = Mathf.RoundToInt (float.Parse (aParts [1].Replace (',', '.')) / Mathf.PI * 180);
+								Size = Mathf.RoundToInt (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture) / Mathf.PI * 180);
 						} else if (aParts [0] == "COUNT") {
 								aParts [1] = aParts [1].ToUpper ();
 								if (aParts [1] == "ENVCOL") {
@@ -60,8 +61,8 @@ public class Level
 								}
 						} else if (aParts [0] == "ENVCOL") {
 								Enviroments [iOffTrain] = new Environment ();
-								Enviroments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.')), float.Parse (aParts [2].Replace (',', '.')));
-								Enviroments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.')), float.Parse (aParts [4].Replace (',', '.')));
+								Enviroments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [2].Replace (',', '.'), CultureInfo.InvariantCulture));
+								Enviroments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [4].Replace (',', '.'), CultureInfo.InvariantCulture));
 				
 								Enviroments [iOffTrain].Start.x *= 57.2957795f;
 								Enviroments [iOffTrain].End.x *= 57.2957795f;
@@ -97,7 +98,7 @@ public class Level
 										break;
 								case EnvTypes.TeleportOut:
 										Enviroments [iOffTrain].ID = GenerateID (aParts [6], aNameList);
-										Enviroments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.')), float.Parse (aParts [8].Replace (',', '.')));
+										Enviroments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [8].Replace (',', '.'), CultureInfo.InvariantCulture));
 										Enviroments [iOffTrain].OutOffset.x *= 57.2957795f;
 										Enviroments [iOffTrain].OutOffset = (Enviroments [iOffTrain].End - Enviroments [iOffTrain].Start) * 0.5f + Enviroments [iOffTrain].Start + Enviroments [iOffTrain].OutOffset;
 										break;
@@ -109,7 +110,7 @@ public class Level
 
 								++iOffTrain;
 						} else if (aParts [0] == "COLLECTABLE") {
-								Collectables [iOffCollect].Pos = new Vector2 (float.Parse (aParts [1].Replace (',', '.')), float.Parse (aParts [2].Replace (',', '.')));
+								Collectables [iOffCollect].Pos = new Vector2 (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [2].Replace (',', '.'), CultureInfo.InvariantCulture));
 								++iOffCollect;
 						}
 						sLine = pReader.ReadLine ();
