@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +38,20 @@ public class LevelManagerTests : GameTest
 		Near(new Vector3(-28, 0, 0), Assert.Single(Collectables(0)).transform.position);
 		Assert.Single(Collectables(1));
 		Assert.Empty(Collectables(2));
+	}
+
+	// A wall wider than tall, with texture coordinates of its own: the texture turns and spans it once each way.
+	[Fact]
+	public void LocalTexCoordsSpanAWideWallOnce()
+	{
+		Load(MakeLevel(200, Env(20, 11, 45, 13, "Blue")));
+		m_Scene.LevelManager.m_WallRenderSettings[2].m_LocalSpaceTexCoords = true;
+
+		Host.LevelLoader("Level1");
+
+		Vector2[] aUV = Wall(0, 2, 300000).GetComponent<MeshFilter>().sharedMesh.uv;
+		Assert.Equal(1, aUV.Max(v => v.x), 4);
+		Assert.Equal(1, aUV.Max(v => v.y), 4);
 	}
 
 	[Fact]

@@ -461,7 +461,7 @@ public class LevelManager : MonoBehaviour {
 
 				if(_NewInfo.bFlip) {
 					_NewInfo.vMultiplier.x = 1.0f / _NewInfo.vMultiplier.y;
-					_NewInfo.vMultiplier.y = _NewInfo.vMultiplier.x / fChunkSize;
+					_NewInfo.vMultiplier.y = fChunkSize / (_Env.End.x - _Env.Start.x);
 					_NewInfo.vCurTiling1.Set(0, 0);
 					_NewInfo.vCurTiling2.Set(0, 0);
 				}else {
