@@ -41,6 +41,10 @@ public class ParticlePool
 		for (int i = 0; i < m_InstanceArray.Length; ++i)
 		{
 			GameObject go = m_InstanceArray[i];
+			if (go == null)
+			{
+				continue;
+			}
 			go.transform.parent = null;
 			go.active = false;
 		}	

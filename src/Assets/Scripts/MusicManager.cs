@@ -47,7 +47,7 @@ public class MusicManager : MonoBehaviour {
 	
 	public string GetName()
 	{
-		return SongName[mMusicPlaylist[mCurrentPlaying]];
+		return (mMusicPlaylist[mCurrentPlaying] < SongName.Length) ? SongName[mMusicPlaylist[mCurrentPlaying]] : "";
 	}
 	
 	void Start () {
@@ -63,7 +63,7 @@ public class MusicManager : MonoBehaviour {
 		// shuffle
 		for (int i = 0; i < mMusicPlaylist.Length; ++i)
 		{
-			int rand = UnityEngine.Random.Range(0,mMusicPlaylist.Length);
+			int rand = UnityEngine.Random.Range(i,mMusicPlaylist.Length);
 			int temp = mMusicPlaylist[i];
 			mMusicPlaylist[i] = mMusicPlaylist[rand];
 			mMusicPlaylist[rand] = temp;

@@ -518,7 +518,7 @@ public class GameManager : StateMachineBehaviour
 		{
 			if (m_NextPage == m_PanelChapter1 || m_NextPage == m_PanelChapter2)
 			{
-				if (m_LastNextPage != m_PanelChapter1 || m_LastNextPage != m_PanelChapter2)
+				if (m_LastNextPage != m_PanelChapter1 && m_LastNextPage != m_PanelChapter2)
 				{
 					m_GlobalTotalScore.GetComponent<SpriteText>().Text = GetGlobalScore().ToString("#,0");
 					ShowButtonByAnim(m_GlobalTextScore, true);

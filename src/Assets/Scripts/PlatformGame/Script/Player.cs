@@ -427,7 +427,7 @@ public class Player : StateMachineBehaviour
 		_PlayerOffset = _PlayerOffset + m_LevelManager.transform.position;
 
 		// Add Money if it not in center.
-		if(Mathf.Abs(m_LastX) > MathUtil.Deg2Rad(0.1f))
+		if(Mathf.Abs(m_LastX) > 0.1f)
 		{
 			mfBufferScore += Mathf.Abs(m_LastX) * Time.deltaTime;
 			

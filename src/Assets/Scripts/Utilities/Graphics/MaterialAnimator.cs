@@ -32,14 +32,14 @@ public class MaterialAnimator : MonoBehaviour
 				{
 					anim.m_vCurrentOffset += new Vector2(Time.deltaTime * anim.m_SpeedX, Time.deltaTime * anim.m_SpeedY);
 					
-					if (anim.m_vCurrentOffset.x > 64)
+					if (Mathf.Abs(anim.m_vCurrentOffset.x) > 64)
 					{
-						anim.m_vCurrentOffset.x -= 64;
+						anim.m_vCurrentOffset.x -= Mathf.Sign(anim.m_vCurrentOffset.x) * 64;
 					}
 					
-					if (anim.m_vCurrentOffset.y > 64)
+					if (Mathf.Abs(anim.m_vCurrentOffset.y) > 64)
 					{
-						anim.m_vCurrentOffset.y -= 64;
+						anim.m_vCurrentOffset.y -= Mathf.Sign(anim.m_vCurrentOffset.y) * 64;
 					}
 					
 					anim.m_Material.SetTextureOffset(anim.m_TextureName, anim.m_vCurrentOffset);
