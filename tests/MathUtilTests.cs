@@ -17,14 +17,14 @@ public class MathUtilTests : GameTest
 	[Fact]
 	public void InterpolationsReachAndDoNotPassTheTarget()
 	{
-		Assert.Equal(5, MathUtil.LineraInterpoaltion(0, 10, 5, 1));
-		Assert.Equal(10, MathUtil.LineraInterpoaltion(0, 10, 50, 1));
-		Assert.Equal(5, MathUtil.LineraInterpoaltion(10, 0, 5, 1));
-		Assert.Equal(0, MathUtil.LineraInterpoaltion(10, 0, 50, 1));
-		Assert.Equal(1, MathUtil.ProportinalInterpoaltion(0, 10, 0.1f, 1, 0), 5);
-		Assert.Equal(9, MathUtil.ProportinalInterpoaltion(10, 0, 0.1f, 1, 0), 5);
-		Assert.Equal(10, MathUtil.ProportinalInterpoaltion(9.9f, 10, 1, 100, 0));
-		Assert.Equal(0.5f, MathUtil.ProportinalInterpoaltion(0, 1, 0.1f, 1, 5), 5);
+		Assert.Equal(5, MathUtil.LinearInterpolation(0, 10, 5, 1));
+		Assert.Equal(10, MathUtil.LinearInterpolation(0, 10, 50, 1));
+		Assert.Equal(5, MathUtil.LinearInterpolation(10, 0, 5, 1));
+		Assert.Equal(0, MathUtil.LinearInterpolation(10, 0, 50, 1));
+		Assert.Equal(1, MathUtil.ProportionalInterpolation(0, 10, 0.1f, 1, 0), 5);
+		Assert.Equal(9, MathUtil.ProportionalInterpolation(10, 0, 0.1f, 1, 0), 5);
+		Assert.Equal(10, MathUtil.ProportionalInterpolation(9.9f, 10, 1, 100, 0));
+		Assert.Equal(0.5f, MathUtil.ProportionalInterpolation(0, 1, 0.1f, 1, 5), 5);
 		Near(new Vector2(0.7071f, 0.7071f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 0.5f, false));
 		Near(new Vector2(-0.7071f, -0.7071f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, 1), 0.5f, true));
 		Near(new Vector2(0.3827f, 0.9239f), MathUtil.Slerp(new Vector2(1, 0), new Vector2(0, -1), 0.25f, true));

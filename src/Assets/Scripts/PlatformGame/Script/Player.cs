@@ -373,11 +373,11 @@ public class Player : StateMachineBehaviour
 		
 		if(m_ReturnProportional)
 		{
-			m_LastX = MathUtil.ProportinalInterpoaltion(m_LastX, 0, _deltaTime, (m_ReturnSpeed + m_SpeedBonus)/180.0f *Mathf.PI + _RotAngle, m_ReturnMinSpeed/180.0f*Mathf.PI + _RotAngle);
+			m_LastX = MathUtil.ProportionalInterpolation(m_LastX, 0, _deltaTime, (m_ReturnSpeed + m_SpeedBonus)/180.0f *Mathf.PI + _RotAngle, m_ReturnMinSpeed/180.0f*Mathf.PI + _RotAngle);
 		}
 		else
 		{
-			m_LastX = MathUtil.LineraInterpoaltion(m_LastX, 0, (m_ReturnSpeed + m_SpeedBonus)/180.0f *Mathf.PI + _RotAngle, _deltaTime);
+			m_LastX = MathUtil.LinearInterpolation(m_LastX, 0, (m_ReturnSpeed + m_SpeedBonus)/180.0f *Mathf.PI + _RotAngle, _deltaTime);
 		}
 		
 		Vector3 _Dest2 = (Vector3)MathUtil.Rotate(_v2Start, m_LastX);
@@ -1073,7 +1073,7 @@ public class Player : StateMachineBehaviour
 	
 	void UpdateTeleport()
 	{
-        m_Level.Position = MathUtil.ProportinalInterpoaltion(m_Level.Position, m_TargetPosX, Time.deltaTime, 5, 20);
+        m_Level.Position = MathUtil.ProportionalInterpolation(m_Level.Position, m_TargetPosX, Time.deltaTime, 5, 20);
 
         // Gamma
         float Ratio = 1.0f-Mathf.Clamp01(Mathf.Abs(m_Level.Position - m_TargetPosX) / 360.0f);
@@ -1318,11 +1318,11 @@ public class Player : StateMachineBehaviour
 	{
 		if(_bBoost)
 		{
-            m_SpeedBonus = MathUtil.LineraInterpoaltion(m_SpeedBonus, m_MaxBoostSpeed, m_AccelBoostSpeed, Time.deltaTime);
+            m_SpeedBonus = MathUtil.LinearInterpolation(m_SpeedBonus, m_MaxBoostSpeed, m_AccelBoostSpeed, Time.deltaTime);
 		}
 		else
 		{
-            m_SpeedBonus = MathUtil.ProportinalInterpoaltion(m_SpeedBonus, 0.0f, Time.deltaTime, m_BreakBoostSpeed, 0.25f);
+            m_SpeedBonus = MathUtil.ProportionalInterpolation(m_SpeedBonus, 0.0f, Time.deltaTime, m_BreakBoostSpeed, 0.25f);
 		}
 
 		if(m_GravityProportionalToSpeed)

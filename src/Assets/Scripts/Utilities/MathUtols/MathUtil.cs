@@ -133,7 +133,7 @@ public class MathUtil
 	/// <summary>
 	/// Linear Interpolate given values
 	/// </summary>
-	public static float LineraInterpoaltion(float _fCurrent, float _fWanted, float _fSpeed, float _fDelta)
+	public static float LinearInterpolation(float _fCurrent, float _fWanted, float _fSpeed, float _fDelta)
 	{
 		float fSpeed = Mathf.Abs(_fDelta * _fSpeed);
 		if (_fCurrent > _fWanted)
@@ -159,7 +159,7 @@ public class MathUtil
 	/// <summary>
 	/// Linear Interpolate given values, interpoaltion speed changes according to the distance
 	/// </summary>
-	public static float ProportinalInterpoaltion(float _fCurrent, float _fWanted, float _fDelta, float _fSpeed, float _fMinSpeed)
+	public static float ProportionalInterpolation(float _fCurrent, float _fWanted, float _fDelta, float _fSpeed, float _fMinSpeed)
 	{
 		float fSpeed = Mathf.Abs((_fWanted - _fCurrent) * _fSpeed);
 		if (fSpeed < _fMinSpeed)
