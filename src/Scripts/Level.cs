@@ -5,7 +5,7 @@ using System.Globalization;
 public class Level
 {
 		public int Size;
-		public Environment[] Enviroments;
+		public Environment[] Environments;
 		public Collectable[] Collectables;
 
 		private int GenerateID (string sWord, List<string> sNameList)
@@ -38,7 +38,7 @@ public class Level
 				int iOffRed = 200000;
 				int iOffBlue = 300000;
 				int iOffRevert = 400000;
-				int iOffRevertOnece = 500000;
+				int iOffRevertOnce = 500000;
 				int iOffTeleportIn = 600000;
 
 				string sLine = pReader.ReadLine ();
@@ -50,61 +50,61 @@ public class Level
 						} else if (aParts [0] == "COUNT") {
 								aParts [1] = aParts [1].ToUpper ();
 								if (aParts [1] == "ENVCOL") {
-										Enviroments = new Environment[int.Parse (aParts [2]) + 1];
-										Enviroments[0] = new Environment();
-										Enviroments[0].Start = new Vector2(0,0);
-										Enviroments[0].End =  new Vector2(Size,11);
-										Enviroments[0].Type = EnvTypes.Normal;
+										Environments = new Environment[int.Parse (aParts [2]) + 1];
+										Environments[0] = new Environment();
+										Environments[0].Start = new Vector2(0,0);
+										Environments[0].End =  new Vector2(Size,11);
+										Environments[0].Type = EnvTypes.Normal;
 										iOffTrain = 1;
 								} else if (aParts [1] == "COLLECTABLE") {
 										Collectables = new Collectable[int.Parse (aParts [2])];
 								}
 						} else if (aParts [0] == "ENVCOL") {
-								Enviroments [iOffTrain] = new Environment ();
-								Enviroments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [2].Replace (',', '.'), CultureInfo.InvariantCulture));
-								Enviroments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [4].Replace (',', '.'), CultureInfo.InvariantCulture));
+								Environments [iOffTrain] = new Environment ();
+								Environments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [2].Replace (',', '.'), CultureInfo.InvariantCulture));
+								Environments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [4].Replace (',', '.'), CultureInfo.InvariantCulture));
 				
-								Enviroments [iOffTrain].Start.x *= 57.2957795f;
-								Enviroments [iOffTrain].End.x *= 57.2957795f;
+								Environments [iOffTrain].Start.x *= 57.2957795f;
+								Environments [iOffTrain].End.x *= 57.2957795f;
 								for (int i=0; i<NameColTypes.Length; ++i) {
 										if (aParts [5] == NameColTypes [i]) {
-												Enviroments [iOffTrain].Type = (EnvTypes)i;
+												Environments [iOffTrain].Type = (EnvTypes)i;
 												break;
 										}
 								}
 
 				
-								switch (Enviroments [iOffTrain].Type) {
+								switch (Environments [iOffTrain].Type) {
 								case EnvTypes.Blue:
-									Enviroments [iOffTrain].ID = iOffBlue++;
+									Environments [iOffTrain].ID = iOffBlue++;
 										break;
 								case EnvTypes.Red:
-									Enviroments [iOffTrain].ID = iOffRed++;
+									Environments [iOffTrain].ID = iOffRed++;
 										break;
 								case EnvTypes.Bonus:
-									Enviroments [iOffTrain].ID = iOffBonus++;
+									Environments [iOffTrain].ID = iOffBonus++;
 										break;
 								case EnvTypes.Revert:
-									Enviroments [iOffTrain].ID = iOffRevert++;
+									Environments [iOffTrain].ID = iOffRevert++;
 										break;
 								case EnvTypes.RevertAndBouce:
-									Enviroments [iOffTrain].ID = iOffRevertOnece++;
+									Environments [iOffTrain].ID = iOffRevertOnce++;
 										break;
 								case EnvTypes.RevertAndBouceOnce:
-									Enviroments [iOffTrain].ID = iOffRevertOnece++;
+									Environments [iOffTrain].ID = iOffRevertOnce++;
 										break;
 								case EnvTypes.RevertOnce:
-									Enviroments [iOffTrain].ID = iOffRevert++;
+									Environments [iOffTrain].ID = iOffRevert++;
 										break;
 								case EnvTypes.TeleportOut:
-										Enviroments [iOffTrain].ID = GenerateID (aParts [6], aNameList);
-										Enviroments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [8].Replace (',', '.'), CultureInfo.InvariantCulture));
-										Enviroments [iOffTrain].OutOffset.x *= 57.2957795f;
-										Enviroments [iOffTrain].OutOffset = (Enviroments [iOffTrain].End - Enviroments [iOffTrain].Start) * 0.5f + Enviroments [iOffTrain].Start + Enviroments [iOffTrain].OutOffset;
+										Environments [iOffTrain].ID = GenerateID (aParts [6], aNameList);
+										Environments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [8].Replace (',', '.'), CultureInfo.InvariantCulture));
+										Environments [iOffTrain].OutOffset.x *= 57.2957795f;
+										Environments [iOffTrain].OutOffset = (Environments [iOffTrain].End - Environments [iOffTrain].Start) * 0.5f + Environments [iOffTrain].Start + Environments [iOffTrain].OutOffset;
 										break;
 								case EnvTypes.TeleportIn:
-									Enviroments [iOffTrain].ID = iOffTeleportIn++;
-									Enviroments [iOffTrain].IDDestination = GenerateID (aParts [6], aNameList);
+									Environments [iOffTrain].ID = iOffTeleportIn++;
+									Environments [iOffTrain].IDDestination = GenerateID (aParts [6], aNameList);
 										break;
 								}
 

@@ -270,7 +270,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	public Environment FindTeleportOut(int _iID) {
-		foreach(Environment _Env in m_CurrentLevel.Enviroments) {
+		foreach(Environment _Env in m_CurrentLevel.Environments) {
 			if(_Env.ID == _iID && _Env.Type == EnvTypes.TeleportOut)
 				return _Env;
 		}
@@ -447,7 +447,7 @@ public class LevelManager : MonoBehaviour {
 			m_WallRenderSettings[i].m_CurrentTiling2 = new Vector2(0, 1);
 		}
 
-		foreach(Environment _Env in m_CurrentLevel.Enviroments) {
+		foreach(Environment _Env in m_CurrentLevel.Environments) {
 			if(m_WallRenderSettings[(int)_Env.Type].m_LocalSpaceTexCoords) {
 				int _WallKey = GetWallKey((int)_Env.Type, _Env.ID);
 
@@ -526,9 +526,9 @@ public class LevelManager : MonoBehaviour {
 						_info.Type = (EnvTypes)i;
 
 						//Copy Properties From Map
-						for(int _loop = 0; _loop < m_CurrentLevel.Enviroments.Length; _loop++) {
-							if(m_CurrentLevel.Enviroments[_loop].ID == _ID) {
-								_info.IDDestination = m_CurrentLevel.Enviroments[_loop].IDDestination;
+						for(int _loop = 0; _loop < m_CurrentLevel.Environments.Length; _loop++) {
+							if(m_CurrentLevel.Environments[_loop].ID == _ID) {
+								_info.IDDestination = m_CurrentLevel.Environments[_loop].IDDestination;
 								break;
 							}
 						}
@@ -594,14 +594,14 @@ public class LevelManager : MonoBehaviour {
 
 		Vector2 _Start = Vector2.zero, _End = Vector2.zero;
 
-		int iCount = m_CurrentLevel.Enviroments.Length;
+		int iCount = m_CurrentLevel.Environments.Length;
 		for (int i = 0; i < iCount; i++) {
-			_Start.x = Mathf.Max(vStartPos.x, m_CurrentLevel.Enviroments[i].Start.x);
-			_End.x = Mathf.Min(vEndPos.x, m_CurrentLevel.Enviroments[i].End.x);
+			_Start.x = Mathf.Max(vStartPos.x, m_CurrentLevel.Environments[i].Start.x);
+			_End.x = Mathf.Min(vEndPos.x, m_CurrentLevel.Environments[i].End.x);
             if (_Start.x == _End.x) continue;
 
-            _Start.y = Mathf.Max(vStartPos.y, m_CurrentLevel.Enviroments[i].Start.y);
-            _End.y = Mathf.Min(vEndPos.y, m_CurrentLevel.Enviroments[i].End.y);
+            _Start.y = Mathf.Max(vStartPos.y, m_CurrentLevel.Environments[i].Start.y);
+            _End.y = Mathf.Min(vEndPos.y, m_CurrentLevel.Environments[i].End.y);
 
             int iMinY = Mathf.Max(Mathf.RoundToInt(_Start.y), iGridMinY);
             int iMaxY = Mathf.Min(Mathf.RoundToInt(_End.y), iGridMaxY);
@@ -614,8 +614,8 @@ public class LevelManager : MonoBehaviour {
 				for (int y = iMinY; y < iMaxY; y++) {
 					int iIndex = x * iGridSize + (y - iGridMinY);
 
-					grid[iIndex] = (int)m_CurrentLevel.Enviroments[i].Type;
-					gridID[iIndex] = (int)m_CurrentLevel.Enviroments[i].ID;
+					grid[iIndex] = (int)m_CurrentLevel.Environments[i].Type;
+					gridID[iIndex] = (int)m_CurrentLevel.Environments[i].ID;
 				}
 			}
 		}
