@@ -64,8 +64,8 @@ public class Level
 								Environments [iOffTrain].Start = new Vector2 (float.Parse (aParts [1].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [2].Replace (',', '.'), CultureInfo.InvariantCulture));
 								Environments [iOffTrain].End = new Vector2 (float.Parse (aParts [3].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [4].Replace (',', '.'), CultureInfo.InvariantCulture));
 				
-								Environments [iOffTrain].Start.x *= 57.2957795f;
-								Environments [iOffTrain].End.x *= 57.2957795f;
+								Environments [iOffTrain].Start.x *= Mathf.Rad2Deg;
+								Environments [iOffTrain].End.x *= Mathf.Rad2Deg;
 								for (int i=0; i<NameColTypes.Length; ++i) {
 										if (aParts [5] == NameColTypes [i]) {
 												Environments [iOffTrain].Type = (EnvTypes)i;
@@ -99,7 +99,7 @@ public class Level
 								case EnvTypes.TeleportOut:
 										Environments [iOffTrain].ID = GenerateID (aParts [6], aNameList);
 										Environments [iOffTrain].OutOffset = new Vector2 (float.Parse (aParts [7].Replace (',', '.'), CultureInfo.InvariantCulture), float.Parse (aParts [8].Replace (',', '.'), CultureInfo.InvariantCulture));
-										Environments [iOffTrain].OutOffset.x *= 57.2957795f;
+										Environments [iOffTrain].OutOffset.x *= Mathf.Rad2Deg;
 										Environments [iOffTrain].OutOffset = (Environments [iOffTrain].End - Environments [iOffTrain].Start) * 0.5f + Environments [iOffTrain].Start + Environments [iOffTrain].OutOffset;
 										break;
 								case EnvTypes.TeleportIn:
