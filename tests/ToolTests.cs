@@ -103,6 +103,6 @@ public class ToolTests : GameTest
 
 		Assert.Equal("Root Branch Leaf Twig ", sVisited);
 		Assert.Same(pRoot, GameObjUtil.GetParentRoot(pLeaf));
-		Assert.Equal(new[] { "Root", "Other" }, Array.ConvertAll(GameObjUtil.GetAllRootObjets(), o => o.name));
+		Assert.Equal(new[] { "Root", "Other" }, Array.ConvertAll(GameObjUtil.GetAllRootObjects(), o => o.name));
 	}
 }

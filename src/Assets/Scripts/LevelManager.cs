@@ -574,7 +574,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	public void DestroyAllLevels() {
-		GameObject[] rootGameObjects = GameObjUtil.GetAllRootObjets ();
+		GameObject[] rootGameObjects = GameObjUtil.GetAllRootObjects ();
 
 		foreach (GameObject _GO in rootGameObjects) {
 			if(_GO.name.StartsWith("LevelData")) {

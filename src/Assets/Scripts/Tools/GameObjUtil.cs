@@ -22,7 +22,7 @@ public class GameObjUtil {
 		return pTransform.gameObject;
 	}
 
-	public static GameObject[] GetAllRootObjets() {
+	public static GameObject[] GetAllRootObjects() {
 		GameObject[] aList = MonoBehaviour.FindObjectsOfType(typeof(GameObject)) as GameObject[];
 		List<GameObject> aRootList = new List<GameObject>();
 		foreach(GameObject pObj in aList) {
