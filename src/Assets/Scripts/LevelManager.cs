@@ -615,7 +615,7 @@ public class LevelManager : MonoBehaviour {
 					int iIndex = x * iGridSize + (y - iGridMinY);
 
 					grid[iIndex] = (int)m_CurrentLevel.Environments[i].Type;
-					gridID[iIndex] = (int)m_CurrentLevel.Environments[i].ID;
+					gridID[iIndex] = m_CurrentLevel.Environments[i].ID;
 				}
 			}
 		}
@@ -726,10 +726,10 @@ public class LevelManager : MonoBehaviour {
 				}
 				
 				//Store For Quad Creation
-				Vector3 newP0 = (Vector3)p0 * (float)iStart;
-				Vector3 newP2 = (Vector3)p1 * (float)iStart;
-				Vector3 newP1 = (Vector3)p0 * (float)(i + 1);
-				Vector3 newP3 = (Vector3)p1 * (float)(i + 1);
+				Vector3 newP0 = p0 * iStart;
+				Vector3 newP2 = p1 * iStart;
+				Vector3 newP1 = p0 * (i + 1);
+				Vector3 newP3 = p1 * (i + 1);
 
 				verts.Add(newP0);
 				verts.Add(newP1);
@@ -827,7 +827,6 @@ public class LevelManager : MonoBehaviour {
 		Vector3 p2 = new Vector3 (); Vector3 p3 = new Vector3 ();
 
 		float deg = 0;
-		deg = (deg / 180f) * Mathf.PI;
 		float step = 5 * Mathf.Deg2Rad;
 		
 		float lastSin = Mathf.Sin (deg), lastCos = Mathf.Cos (deg);
@@ -931,7 +930,6 @@ public class LevelManager : MonoBehaviour {
 		int trisIndex = 0;
 
 		float deg = 0;
-		deg = (deg / 180f) * Mathf.PI;
 		float step = 5 * Mathf.Deg2Rad;
 
 		float lastSin = Mathf.Sin(deg), lastCos = Mathf.Cos(deg), thisSin, thisCos;
