@@ -74,7 +74,7 @@ public class Player : StateMachineBehaviour
 	public float m_LastOffsetX = -100;
 	
 	GameObject m_LastObjCollide;
-	bool m_IsOnGrond;
+	bool m_IsOnGround;
 	
 	bool m_bWantJump;
 	float m_fWantJumpTime;
@@ -242,7 +242,7 @@ public class Player : StateMachineBehaviour
 
 		m_SpawnFrame = 0;
 
-        m_IsOnGrond = false;
+        m_IsOnGround = false;
 		m_fBreakJumpTime = 0;
 		m_fBreakColorTime = 0;
         m_bWantJump = false;
@@ -294,7 +294,7 @@ public class Player : StateMachineBehaviour
         
 		// Ground
 		if(_bCheckGround)
-        	m_IsOnGrond = false;
+        	m_IsOnGround = false;
 
         
 		if(dist>0.0f)
@@ -313,7 +313,7 @@ public class Player : StateMachineBehaviour
                     {
                         if(Vector3.Dot(hit.normal, vMove)<-0.1f)
                         {
-                            m_IsOnGrond = true;
+                            m_IsOnGround = true;
                         }
                     }
                     return hit.collider.gameObject.layer;
@@ -649,18 +649,18 @@ public class Player : StateMachineBehaviour
 		m_LastBounce = m_SpawnFrame;
 
 		// Revert sprite
-		Vector3 _Scele = PlayerRef.transform.localScale;
+		Vector3 _Scale = PlayerRef.transform.localScale;
 		
 		if(m_NegGravity)
 		{
-			_Scele.y = 1;
+			_Scale.y = 1;
 		}
 		else
 		{
-	        _Scele.y = -1;	
+	        _Scale.y = -1;	
 		}
 
-		PlayerRef.transform.localScale = _Scele;
+		PlayerRef.transform.localScale = _Scale;
 
 		return true;
 	}
@@ -677,7 +677,7 @@ public class Player : StateMachineBehaviour
         {
             if(m_fBreakJumpTime<=0)
             {
-                if(m_IsOnGrond)
+                if(m_IsOnGround)
                 {
                     RevertGravity();
 
@@ -713,7 +713,7 @@ public class Player : StateMachineBehaviour
 				{
 					if(!_bJumpTouch && m_fBreakJumpTime<=0)
 					{
-						if(m_IsOnGrond)
+						if(m_IsOnGround)
 						{
                             RevertGravity();
                             
@@ -750,7 +750,7 @@ public class Player : StateMachineBehaviour
 
 	void UpdateRunPhysic()
 	{
-		bool bLastGround = m_IsOnGrond;
+		bool bLastGround = m_IsOnGround;
 
 		UpdateMove();
 
@@ -761,7 +761,7 @@ public class Player : StateMachineBehaviour
 			m_bWantJump = false;
 		}
 		
-		if(m_IsOnGrond&&m_bWantJump)
+		if(m_IsOnGround&&m_bWantJump)
 		{
 			m_bWantJump = false;
 
@@ -770,10 +770,10 @@ public class Player : StateMachineBehaviour
 		}
 
 		// Play Anim on start
-		if(mbStartRun || (bLastGround != m_IsOnGrond))
+		if(mbStartRun || (bLastGround != m_IsOnGround))
 		{
 			mbStartRun = false;
-			if(m_IsOnGrond)
+			if(m_IsOnGround)
 			{
 				PlayLandAnim();
 			}
@@ -1226,18 +1226,18 @@ public class Player : StateMachineBehaviour
 			fLastRevertTime = Time.time + 3.0f;
 
 			// Revert sprite
-			Vector3 _Scele = PlayerRef.transform.localScale;
+			Vector3 _Scale = PlayerRef.transform.localScale;
 			
 			if(m_Revert)
 			{
-				_Scele.x = -1;
+				_Scale.x = -1;
 			}
 			else
 			{
-		        _Scele.x = 1;
+		        _Scale.x = 1;
 			}
 
-			PlayerRef.transform.localScale = _Scele;
+			PlayerRef.transform.localScale = _Scale;
 		}
 
 		if(_bBounce) RevertGravity();
