@@ -1129,7 +1129,7 @@ public class Player : StateMachineBehaviour
                 && PlayerPrefs.HasKey(Key + " Current")
                 && PlayerPrefs.HasKey(Key + " Max"))
             {
-                int NewScore = GetScore();
+                int newScore = GetScore();
                 float bestScore = PlayerPrefs.GetFloat(Key + " BestScore");
                 
                 int newCollectable = GetCollectable();
@@ -1138,16 +1138,16 @@ public class Player : StateMachineBehaviour
                 bool shouldUpdate = false;
 
                 // Update score
-                float x = newCollectable;
-                float y = m_Level.GetCollectableCount();
-                float f = 1.0f;
-                float s = NewScore * f;
-                float b = Mathf.Round(Mathf.Clamp01(x / y) * 100) / 100 * m_Game.End_TotalBonusValue;
-                float c = s + b;
+                float fCollectable = newCollectable;
+                float fMaxCollectable = m_Level.GetCollectableCount();
+                float fMultiFactor = 1.0f;
+                float fMultiResult = newScore * fMultiFactor;
+                float fCollectableBonus = Mathf.Round(Mathf.Clamp01(fCollectable / fMaxCollectable) * 100) / 100 * m_Game.End_TotalBonusValue;
+                float fTotal = fMultiResult + fCollectableBonus;
 
-                if (bestScore < c)
+                if (bestScore < fTotal)
                 {
-                    PlayerPrefs.SetFloat(Key + " BestScore", c);
+                    PlayerPrefs.SetFloat(Key + " BestScore", fTotal);
                     shouldUpdate = true;
                 }
 
