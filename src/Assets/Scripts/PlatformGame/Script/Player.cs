@@ -380,7 +380,7 @@ public class Player : StateMachineBehaviour
 			m_LastX = MathUtil.LinearInterpolation(m_LastX, 0, (m_ReturnSpeed + m_SpeedBonus)/180.0f *Mathf.PI + _RotAngle, _deltaTime);
 		}
 		
-		Vector3 _Dest2 = (Vector3)MathUtil.Rotate(_v2Start, m_LastX);
+		Vector3 _Dest2 = MathUtil.Rotate(_v2Start, m_LastX);
 			
 		_Dest2 *= m_LastY;
 		_Dest *= m_LastY;
@@ -1133,7 +1133,7 @@ public class Player : StateMachineBehaviour
                 float bestScore = PlayerPrefs.GetFloat(Key + " BestScore");
                 
                 int newCollectable = GetCollectable();
-                int bestCollectable = PlayerPrefs.GetInt(Key + " Current");;
+                int bestCollectable = PlayerPrefs.GetInt(Key + " Current");
 
                 bool shouldUpdate = false;
 
