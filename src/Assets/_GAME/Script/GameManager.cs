@@ -136,7 +136,7 @@ public class GameManager : StateMachineBehaviour
 	public PlayAnimOnObj[]			EndScreenAnimatedObjects;
 	public PlayAnimOnObj[]			EndScreenAnimatedObjects_16_9;
 	public float					EndScreenAnimatedDelay = 0.5f;
-	private float					mfAnimtedDelay;
+	private float					mfAnimatedDelay;
 
 	private float					mfDeleteLevel = System.Single.MaxValue;
 	private int						miLastTutorial = -1;
@@ -342,9 +342,9 @@ public class GameManager : StateMachineBehaviour
 
 	}
 
-	void SetNextPageMenu(GameObject _NewPage, bool _bFromRigth)
+	void SetNextPageMenu(GameObject _NewPage, bool _bFromRight)
 	{
-		m_NextPageDirection = _bFromRigth;
+		m_NextPageDirection = _bFromRight;
 		m_NextPageCurrentTime = 0;
 		m_NextPage = _NewPage;
 		if (m_NextPage != null)
@@ -1049,7 +1049,7 @@ public class GameManager : StateMachineBehaviour
 
 		string lLevelBestScoreString = "Level " + m_LevelManager.CurrentLevel + " BestScore";
 		float lfBestScore = PlayerPrefs.GetFloat(lLevelBestScoreString);
-		int liFrogKill = m_Player.GetScore();
+		int liScore = m_Player.GetScore();
 		int liCurrentCollectable = m_Player.GetCollectable();
 		float lCurCollect = liCurrentCollectable;
 		float lMaxCollect = m_LevelManager.GetCollectableCount();
@@ -1058,7 +1058,7 @@ public class GameManager : StateMachineBehaviour
 		if (End_MultiText != null)
 			End_MultiText.Text = "x " + lfMultiFactor.ToString("#,0");
 
-		float lfMultiResult = liFrogKill * lfMultiFactor;
+		float lfMultiResult = liScore * lfMultiFactor;
 
 		if (End_NegDegreeText != null)
 			End_NegDegreeText.Text = lfMultiResult.ToString("#,0");
@@ -1112,13 +1112,13 @@ public class GameManager : StateMachineBehaviour
 			NewHighScoreFX.SetActiveRecursively(false);
 		}
 
-		UIButton mUIButton;
+		UIButton lUIButton;
 		if (m_RestartButton != null)
 		{
 			m_RestartButton.active = true;
-			mUIButton = m_RestartButton.GetComponent<UIButton>();
-			mUIButton.scriptWithMethodToInvoke = this;
-			mUIButton.methodToInvoke = "EndScreenRestart";
+			lUIButton = m_RestartButton.GetComponent<UIButton>();
+			lUIButton.scriptWithMethodToInvoke = this;
+			lUIButton.methodToInvoke = "EndScreenRestart";
 		}
 	}
 
@@ -1145,17 +1145,17 @@ public class GameManager : StateMachineBehaviour
 		{
 			if (m_NextPage != m_EndScreenMenu)
 			{
-				mfAnimtedDelay = 0;
+				mfAnimatedDelay = 0;
 				SetNextPageMenu(m_EndScreenMenu, false);
 			}
 
 			if (m_EndScreenMenu == m_NextPage)
 			{
-				mfAnimtedDelay += Time.deltaTime;
-				if (mfAnimtedDelay > EndScreenAnimatedDelay)
+				mfAnimatedDelay += Time.deltaTime;
+				if (mfAnimatedDelay > EndScreenAnimatedDelay)
 				{
 					// Play anim
-					mfAnimtedDelay = System.Single.MinValue;
+					mfAnimatedDelay = System.Single.MinValue;
 					mfDeleteLevel = 1.4f;
 					if (Mathf.Abs((float)Screen.width / (float)Screen.height - NativeScreenSize.Ratio_4_3) < 0.1f)
 					{
@@ -1223,9 +1223,9 @@ public class GameManager : StateMachineBehaviour
 	{
 		if (m_RestartButton != null)
 		{
-			UIButton mUIButton = m_RestartButton.GetComponent<UIButton>();
-			mUIButton.scriptWithMethodToInvoke = this;
-			mUIButton.methodToInvoke = "RestartLevel";
+			UIButton lUIButton = m_RestartButton.GetComponent<UIButton>();
+			lUIButton.scriptWithMethodToInvoke = this;
+			lUIButton.methodToInvoke = "RestartLevel";
 		}
 		m_FinishEndLevel = false;
 		if (_NewState != m_InGame && m_HomeButton != null)
