@@ -119,7 +119,7 @@ public class GameManager : StateMachineBehaviour
 	private bool					m_FinishEndLevel;
 	public SpriteText				End_MultiText;
 	public SpriteText				End_NegDegreeText;
-	public string					End_SpecialMutli = "(âˆ\u008F-{0}/{1}*â„“)*Î¨Â³ = {2}";
+	public string					End_SpecialMutli = "(∏-{0}/{1}*ℓ)*Ψ³ = {2}";
 	public SpriteText				End_ScoreBonusText;
 	public int						End_TotalBonusValue = 1000;
 	public SpriteText				End_TotalText;
